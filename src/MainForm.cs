@@ -187,6 +187,7 @@ namespace CaldaLix
             BuildTray();
             SettingsToUi();
             RefreshList();
+            CreateHandle();   // без окна BeginInvokeSafe пропускает строки журнала
             Log.Write("CaldaLix запущен");
 
             var timer = new System.Windows.Forms.Timer { Interval = 2000 };
