@@ -381,7 +381,7 @@ namespace CaldaLix
             _loading = false;
         }
 
-        static string StateText(AccState s) => s switch
+        internal static string StateText(AccState s) => s switch
         {
             AccState.Launching => "запуск",
             AccState.Online => "в сети",
