@@ -40,8 +40,11 @@ namespace CaldaLix
             try { _accounts = Storage.LoadAccounts(); }
             catch (Exception ex)
             {
+                // копия нечитаемого файла: сохранение нового списка не должно его уничтожить
+                var copy = Storage.FileOf("accounts.dat." + DateTime.Now.ToString("yyyyMMdd-HHmmss") + ".bak");
+                File.Copy(Storage.FileOf("accounts.dat"), copy, true);
                 MessageBox.Show("Не удалось расшифровать accounts.dat (файл создан другим пользователем Windows "
-                                + "или повреждён).\n" + ex.Message, "CaldaLix",
+                                + "или повреждён).\n" + ex.Message + "\nКопия файла: " + copy, "CaldaLix",
                                 MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
 
